@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Forms;
+using Paytm;
+
+namespace PaytmPayments
+{
+    public partial class MainForm : Form
+    {
+        public MainForm()
+        {
+            InitializeComponent();
+        }
+
+        public void AddUri(string uri)
+        {
+            // If this method is called from a thread other than the one on which the
+            // underlying window handle was created, this will be true
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(AddUri), uri);
+                return;
+            }
+
+            // When code gets to this point, it *should* be called from the UI thread
+            txtOutput.Text += uri + Environment.NewLine;
+           
+        }
+
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            if (Program.debugMode == 1)
+            {
+                this.WindowState = FormWindowState.Normal;
+                this.ShowInTaskbar = true;
+            }
+            else
+            {
+                this.WindowState = FormWindowState.Minimized;
+                this.ShowInTaskbar = false;
+            }
+        }
+    }
+}
