@@ -9,6 +9,9 @@ namespace PaytmPayments
         public MainForm()
         {
             InitializeComponent();
+            // apply the window state before the handle exists: under Mono, setting ShowInTaskbar
+            // in Load recreates the handle of a minimised form and hangs; the call in Load then changes nothing
+            MainForm_Load(this, EventArgs.Empty);
         }
 
         public void AddUri(string uri)
