@@ -23,7 +23,8 @@ namespace PaytmPayments
     {
         #region InterProcessCommunicationRelated
         static string IPC_CHANNEL_NAME = System.IO.Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
-        static internal StringBuilder sb = null;
+        [ThreadStatic] // IPC requests arrive on their own threads; each thread keeps its own log
+        static internal StringBuilder sb;
         #endregion
 
         #region URIRelated

@@ -10,6 +10,7 @@ using System.IO;
 using System.Configuration;
 using Paytm;
 using System.Text;
+using System.Runtime.CompilerServices;
 
 namespace PaytmPayments
 {
@@ -106,6 +107,7 @@ namespace PaytmPayments
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)] // one writer at a time: the log file is opened unshared
         static internal void addLog(string caption, string logmsg, int debugMode)
         {
             // only when DEBUG mode is on we write to file
