@@ -55,7 +55,7 @@ namespace PaytmPayments
             catch (Exception exep)
             {
                 string errorMsg = "Exception Error:\n" + exep.Message + "\n\nStack Trace:\n" + exep.StackTrace;
-                sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  Register() :: " + errorMsg.ToString());
+                sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  Register() :: " + errorMsg);
                 MessageBox.Show(errorMsg);
             }
             finally
@@ -85,7 +85,8 @@ namespace PaytmPayments
 
                 sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  GetHandler() :: connecting to IPC channel to check for remote Method Invoker");
 
-                TextWriter.Null.WriteLine(handler.ToString());
+                // the call goes to the remote object: it throws when no instance is running
+                handler.ToString();
 
                 sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  GetHandler() :: returning remote Method Invoker object");
 
@@ -94,7 +95,7 @@ namespace PaytmPayments
             catch (Exception exep)
             {
                 string errorMsg = "Exception Error:\n" + exep.Message + "\n\nStack Trace:\n" + exep.StackTrace;
-                sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  GetHandler() :: " + errorMsg.ToString());
+                sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  GetHandler() :: " + errorMsg);
             }
             finally
             {
@@ -179,7 +180,7 @@ namespace PaytmPayments
             catch (Exception exep)
             {
                 string errorMsg = "Exception Error:\n" + exep.Message + "\n\nStack Trace:\n" + exep.StackTrace;
-                sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  HandleUri() :: " + errorMsg.ToString());
+                sb.AppendLine(DateTime.Now.ToString("yyyyMMMddHHmmss") + " :  HandleUri() :: " + errorMsg);
                 MessageBox.Show(errorMsg);
                 return false;
             }
